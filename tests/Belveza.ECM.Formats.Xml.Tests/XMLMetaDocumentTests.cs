@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Belveza.ECM.Formats.Xml.Tests
@@ -32,6 +33,93 @@ namespace Belveza.ECM.Formats.Xml.Tests
             {
                 Assert.Throws<Exception>(() => XMLMetaDocument.FromStream(fs, noMetadata, true, true));
             }
+            using (FileStream fs = File.OpenRead(path))
+            {
+                Assert.Equal("a.pdf", XMLMetaDocument.FromStream(fs, null, false, true).DocFiles[0].FileName);
+            }
+        }
+
+        [Fact]
+        public void SaveAsXmlAndFromFileKeepTheDocument()
+        {
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            XMLMetaDocument doc = new XMLMetaDocument() { Guid = "g1", Date = new DateTime(2026, 3, 4, 5, 6, 7), FullText = "text", Memo = "memo" };
+            object[] values = { "s", 42L, 0.1d, 12.50m, true, new DateTime(2026, 1, 2, 3, 4, 5) };
+            for (int i = 0; i < values.Length; i++)
+                doc.SetMetaKey("K" + i, values[i]);
+            doc.DocFiles.Add(new XMLMetaDocumentDocFile() { FileName = "a.pdf", AltFileName = "orig.pdf", MD5 = "m1" });
+            XMLMetaTable table = new XMLMetaTable() { Name = "T" };
+            table.Rows.Add(new XMLMetaTableRow());
+            table.Rows.Add(new XMLMetaTableRow());
+            table.Rows[1].Values.SetValue("Qty", 3);
+            doc.Tables.Add(table);
+
+            string path = doc.SaveToDir(dir);
+            XMLMetaDocument back = XMLMetaDocument.FromFile(path);
+
+            Assert.Equal(Path.Combine(dir, "g1.xml"), path);
+            Assert.Equal(values, back.Metadata.Select((k) => k.NativeValue));
+            Assert.Equal(doc.Date, back.Date);
+            Assert.Equal("text", back.FullText);
+            Assert.Equal("memo", back.Memo);
+            XMLMetaDocumentDocFile df = Assert.Single(back.DocFiles);
+            Assert.Equal(new[] { "a.pdf", "orig.pdf", "m1" }, new[] { df.FileName, df.AltFileName, df.MD5 });
+            Assert.Equal("T", Assert.Single(back.Tables).Name);
+            Assert.Equal(2, back.Tables[0].Rows.Count);
+            Assert.Equal(3, back.Tables[0].Rows[1].Values.GetValue("Qty", null));
+
+            string legacy = TestFiles.Write("legacy.xml", "<document><altfilename>orig.pdf</altfilename><docfilename>a.pdf</docfilename></document>");
+            df = Assert.Single(XMLMetaDocument.FromFile(legacy).DocFiles);
+            Assert.Equal(new[] { "a.pdf", "orig.pdf" }, new[] { df.FileName, df.AltFileName });
+
+            doc.Guid = null;
+            doc.UniqueId = "u1";
+            Assert.Equal(Path.Combine(dir, "u1.xml"), doc.SaveToDir(dir));
+            doc.UniqueId = null;
+            path = doc.SaveToDir(dir);
+            Assert.NotNull(doc.Guid);
+            Assert.Equal(Path.Combine(dir, doc.Guid + ".xml"), path);
+        }
+
+        [Fact]
+        public void SaveAsJsonWritesKeysAndDocFiles()
+        {
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            XMLMetaDocument doc = new XMLMetaDocument() { Guid = "g1" };
+            doc.SetMetaKey("Name", "x");
+            doc.DocFiles.Add(new XMLMetaDocumentDocFile() { FileName = "a.pdf" });
+
+            doc.Save(Path.Combine(dir, "doc.json"));
+            string path = doc.SaveToDir(dir, null, true);
+
+            foreach (string file in new[] { Path.Combine(dir, "doc.json"), path })
+            {
+                JObject json = JObject.Parse(File.ReadAllText(file));
+                Assert.Equal("x", (string)json["Metadata"][0]["Value"]);
+                Assert.Equal("a.pdf", (string)json["DocFiles"][0]["FileName"]);
+            }
+            Assert.Equal(Path.Combine(dir, "g1.json"), path);
+        }
+
+        [Fact]
+        public void IsValidFileTellsSingleAndMultipleDocuments()
+        {
+            bool multiple = true;
+            Assert.True(XMLMetaDocument.IsValidFile(TestFiles.Write("one.xml", "<document/>"), ref multiple));
+            Assert.False(multiple);
+            Assert.True(XMLMetaDocument.IsValidFile(TestFiles.Write("many.xml", "<documents><document/></documents>"), ref multiple));
+            Assert.True(multiple);
+            Assert.False(XMLMetaDocument.IsValidFile(TestFiles.Write("bad.xml", "not xml"), ref multiple));
+        }
+
+        [Fact]
+        public void ContainerReadsAllDocuments()
+        {
+            string path = TestFiles.Write("many.xml", "<documents><document><guid>a</guid></document><document><guid>b</guid></document></documents>");
+
+            XMLMetaDocumentContainer container = XMLMetaDocumentContainer.FromFile(path);
+
+            Assert.Equal(new[] { "a", "b" }, container.Documents.Select((d) => d.Guid));
         }
 
         [Fact]

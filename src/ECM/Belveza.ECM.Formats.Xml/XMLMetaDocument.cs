@@ -159,6 +159,7 @@ namespace Belveza.ECM.Formats.Xml
         public static bool IsValidFile(Stream stm, ref bool multipleDocuments)
         {
             bool valid = false;
+            multipleDocuments = false;
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -170,6 +171,7 @@ namespace Belveza.ECM.Formats.Xml
                 if (xmlSingleDoc == null)
                 {
                     xmlSingleDoc = doc.SelectSingleNode(singleElement);
+                    multipleDocuments = xmlSingleDoc != null;
                 }
                 valid = xmlSingleDoc != null;
             }
@@ -311,7 +313,6 @@ namespace Belveza.ECM.Formats.Xml
                         continue;
                     string altFileName = ef.GetAttribute("filename");
                     string md5 = ef.GetAttribute("md5");
-                    string filename = Path.Combine(basePath, Path.GetFileName(ef.InnerText));
                     XMLMetaDocumentDocFile dfile = new XMLMetaDocumentDocFile()
                     {
                         AltFileName = altFileName,
@@ -345,6 +346,8 @@ namespace Belveza.ECM.Formats.Xml
                     DocFiles[0].AltFileName = value;
             }
         }
+
+        public bool ShouldSerializeAltFile() => false;
 
         [XmlElement("date")]
         public string DateString
@@ -386,6 +389,8 @@ namespace Belveza.ECM.Formats.Xml
                     DocFiles[0].FileName = value;
             }
         }
+
+        public bool ShouldSerializeDocFile() => false;
 
         [XmlElement("docfile")]
         public XMLMetaDocumentDocFileCollection DocFiles

@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 namespace Belveza.ECM.Formats.Xml
 {
     [Serializable]
+    [XmlRoot("documents")]
     public class XMLMetaDocumentContainer
     {
         XMLMetaDocument[] m_documents = null;

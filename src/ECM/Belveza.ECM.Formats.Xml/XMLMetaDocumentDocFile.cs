@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.IO;
+using Newtonsoft.Json;
 
 namespace Belveza.ECM.Formats.Xml
 {
@@ -66,6 +67,7 @@ namespace Belveza.ECM.Formats.Xml
         }
 
         [XmlIgnore]
+        [JsonIgnore]
         public XMLMetaDocument ParentDoc
         {
             get { return m_parentDoc; }

@@ -12,7 +12,7 @@ namespace Belveza.ECM.Formats.Xml
             foreach(XMLMetaDocumentDocFile df in doc.DocFiles)
             {
                 var reason = XMLMetaDocumentValidationError.ErrorReason.None;
-                var filePath = df.GetFileName(XMLMetaDocumentDocFile.FileMembers.AltFile, true);
+                var filePath = df.GetFileName(XMLMetaDocumentDocFile.FileMembers.DocFile, true);
 
 
                 FileInfo fi = new FileInfo(filePath);
@@ -44,6 +44,21 @@ namespace Belveza.ECM.Formats.Xml
                         FileName = filePath,
                         Reason = reason
                     });
+                }
+            }
+
+            if (XMLMetaDocumentValidatorSettings.MaxMetaKeyValueLength.HasValue)
+            {
+                foreach (XMLMetaKey key in doc.Metadata)
+                {
+                    if (key.Value != null && key.Value.Length > XMLMetaDocumentValidatorSettings.MaxMetaKeyValueLength.Value)
+                    {
+                        result.Errors.Add(new XMLMetaDocumentValidationError()
+                        {
+                            Tag = key.Name,
+                            Reason = XMLMetaDocumentValidationError.ErrorReason.MetaKeyTooLong
+                        });
+                    }
                 }
             }
             return result;
