@@ -277,7 +277,6 @@ namespace Belveza.ECM.Formats.Xml
                 throw new Exception("Cannot find metadata element");
 
             String docGuid = root.GetAttribute("id");
-            string basePath = Path.GetDirectoryName(fileName);
 
             if (metaElement != null)
             {
