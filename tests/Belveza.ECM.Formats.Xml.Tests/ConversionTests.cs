@@ -12,7 +12,7 @@ namespace Belveza.ECM.Formats.Xml.Tests
         [Fact]
         public void ConvertFromJsonGivesDottedKeysAndTables()
         {
-            string json = "{\"Name\":\"A\",\"Skip\":null,\"Addr\":{\"City\":\"Rome\"},"
+            string json = "{\"Name\":\"A\",\"Skip\":null,\"Addr\":{\"City\":\"Rome\",\"Phones\":[{\"No\":\"1\"}]},"
                 + "\"Items\":[{\"Qty\":2,\"Part\":{\"No\":\"X1\"}}]}";
 
             XMLMetaDocument doc = Assert.IsType<XMLMetaDocument>(XMLMetaJsonConverter.ConvertFromJson(json));
@@ -21,7 +21,10 @@ namespace Belveza.ECM.Formats.Xml.Tests
             Assert.Equal("A", doc.Metadata.GetValue("Name", null));
             Assert.Equal("Rome", doc.Metadata.GetValue("Addr.City", null));
             Assert.Null(doc.Metadata.GetByName("Skip", true));
-            XMLMetaTable table = Assert.Single(doc.Tables);
+            Assert.Equal(2, doc.Tables.Count);
+            Assert.Equal("Addr.Phones", doc.Tables[0].Name);
+            Assert.Equal("1", Assert.Single(doc.Tables[0].Rows).Values.GetValue("No", null));
+            XMLMetaTable table = doc.Tables[1];
             Assert.Equal("Items", table.Name);
             XMLMetaTableRow row = Assert.Single(table.Rows);
             Assert.Equal(2L, row.Values.GetValue("Qty", null));

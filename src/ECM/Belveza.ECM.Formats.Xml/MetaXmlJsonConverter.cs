@@ -44,25 +44,22 @@ namespace Belveza.ECM.Formats.Xml
                 var val = x.Value;
                 if (val is JArray jarr)
                 {
-                    if (string.IsNullOrEmpty(path))
-                    {
-                        var table = new XMLMetaTable() { Name = x.Key };
+                    var table = new XMLMetaTable() { Name = path + x.Key };
 
-                        if (jarr.Count > 0)
+                    if (jarr.Count > 0)
+                    {
+                        for (int i = 0; i < jarr.Count; i++)
                         {
-                            for (int i = 0; i < jarr.Count; i++)
+                            var item = jarr[i];
+                            if (item is JObject jo)
                             {
-                                var item = jarr[i];
-                                if (item is JObject jo)
-                                {
-                                    var tableRow = new XMLMetaTableRow();
-                                    ConvertFromObject(jo, null, ret, tableRow);
-                                    table.Rows.Add(tableRow);
-                                }
+                                var tableRow = new XMLMetaTableRow();
+                                ConvertFromObject(jo, null, ret, tableRow);
+                                table.Rows.Add(tableRow);
                             }
                         }
-                        ret.Tables.Add(table);
                     }
+                    ret.Tables.Add(table);
                 }
                 else if (val is JObject job)
                 {
