@@ -165,12 +165,12 @@ namespace Belveza.ECM.Formats.Xml
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.Load(stm);
-                string singleElement = "documents/document";
-                string multipleElements = "document";
-                XmlNode xmlSingleDoc = doc.SelectSingleNode(multipleElements);
+                string singleElement = "document";
+                string multipleElements = "documents/document";
+                XmlNode xmlSingleDoc = doc.SelectSingleNode(singleElement);
                 if (xmlSingleDoc == null)
                 {
-                    xmlSingleDoc = doc.SelectSingleNode(singleElement);
+                    xmlSingleDoc = doc.SelectSingleNode(multipleElements);
                     multipleDocuments = xmlSingleDoc != null;
                 }
                 valid = xmlSingleDoc != null;

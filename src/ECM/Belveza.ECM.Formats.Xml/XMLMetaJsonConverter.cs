@@ -18,15 +18,15 @@ namespace Belveza.ECM.Formats.Xml
                 }
                 else if (token is JArray jarrobj)
                 {
-                    List<XMLMetaDocument> arrret = new List<XMLMetaDocument>();
+                    List<XMLMetaDocument> docs = new List<XMLMetaDocument>();
                     for (int i = 0; i < jarrobj.Count; i++)
                     {
                         if (jarrobj[i] is JObject jo)
                         {
-                            arrret.Add(ConvertFromObject(jo));
+                            docs.Add(ConvertFromObject(jo));
                         }
                     }
-                    ret = arrret;
+                    ret = docs;
                 }
             }
 
