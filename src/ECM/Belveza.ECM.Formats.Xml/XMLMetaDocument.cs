@@ -62,9 +62,8 @@ namespace Belveza.ECM.Formats.Xml
         {
             foreach (XMLMetaKey key in Metadata)
             {
-                if (key.NativeValue is string)
+                if (key.NativeValue is string nv)
                 {
-                    string nv = key.NativeValue as string;
                     key.NativeValue = CleanupLowLevel(nv);
                 }
             }
@@ -75,9 +74,8 @@ namespace Belveza.ECM.Formats.Xml
                 {
                     foreach (XMLMetaKey key in row.Values)
                     {
-                        if (key.NativeValue is string)
+                        if (key.NativeValue is string nv)
                         {
-                            string nv = key.NativeValue as string;
                             key.NativeValue = CleanupLowLevel(nv);
                         }
                     }
@@ -93,10 +91,10 @@ namespace Belveza.ECM.Formats.Xml
                     fileName = m_guid;
                 else if (!String.IsNullOrEmpty(m_uniqueId))
                     fileName = m_uniqueId;
-                else if (String.IsNullOrEmpty(m_guid))
+                else
                 {
                     m_guid = System.Guid.NewGuid().ToString();
-                    fileName = m_guid.ToString();
+                    fileName = m_guid;
                 }
             }
             string fileExt = Path.GetExtension(fileName);
@@ -287,13 +285,9 @@ namespace Belveza.ECM.Formats.Xml
                         continue;
 
                     XMLMetaKey k = new XMLMetaKey();
-                    string keyName = ek.GetAttribute("name");
-                    string keyType = ek.GetAttribute("type");
-                    string keyValue = ek.GetAttribute("value");
-
-                    k.Name = keyName;
-                    k.Type = keyType;
-                    k.Value = keyValue;
+                    k.Name = ek.GetAttribute("name");
+                    k.Type = ek.GetAttribute("type");
+                    k.Value = ek.GetAttribute("value");
 
                     nd.Metadata.Add(k);
                 }
@@ -310,12 +304,10 @@ namespace Belveza.ECM.Formats.Xml
                     XmlElement ef = nf as XmlElement;
                     if (ef == null)
                         continue;
-                    string altFileName = ef.GetAttribute("filename");
-                    string md5 = ef.GetAttribute("md5");
                     XMLMetaDocumentDocFile dfile = new XMLMetaDocumentDocFile()
                     {
-                        AltFileName = altFileName,
-                        MD5 = md5,
+                        AltFileName = ef.GetAttribute("filename"),
+                        MD5 = ef.GetAttribute("md5"),
                         FileName = ef.InnerText
                     };
                     nd.DocFiles.Add(dfile);
@@ -495,20 +487,19 @@ namespace Belveza.ECM.Formats.Xml
 
         public void SetMetaKey(string key, object data)
         {
-            if (data is Array)
+            if (data is Array arr)
             {
-                Array arr = (Array)data;
                 if (arr.Length == 1)
                 {
                     data = arr.GetValue(0);
                 }
             }
 
-            XMLMetaKey mkey = Metadata.SingleOrDefault((i) => String.Compare(Convert.ToString(key), i.Name, true) == 0);
+            XMLMetaKey mkey = Metadata.SingleOrDefault((i) => String.Compare(key, i.Name, true) == 0);
             if (mkey == null)
             {
                 mkey = new XMLMetaKey();
-                mkey.Name = Convert.ToString(key);
+                mkey.Name = key;
                 Metadata.Add(mkey);
             }
             mkey.NativeValue = data;

@@ -28,8 +28,7 @@ namespace Belveza.ECM.Formats.Xml
 
         protected override object AddNewCore()
         {
-            object o = base.AddNewCore();
-            XMLMetaDocumentDocFile df = o as XMLMetaDocumentDocFile;
+            XMLMetaDocumentDocFile df = base.AddNewCore() as XMLMetaDocumentDocFile;
 
             if (df != null)
                 df.ParentDoc = m_parentDoc;

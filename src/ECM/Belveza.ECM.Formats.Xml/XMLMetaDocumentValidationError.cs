@@ -14,7 +14,7 @@ namespace Belveza.ECM.Formats.Xml
         public override string ToString()
         {
             if (Tag != null)
-                return Tag.ToString();
+                return Tag;
             return base.ToString();
         }
 
